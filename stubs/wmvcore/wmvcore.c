@@ -166,6 +166,18 @@ static DWORD release(Object *o) {
   return refs;
 }
 
+/* A new object, with one reference to it */
+static Object *create(const Slot *primary, const GUID *primaryIID, const Slot *secondary, const GUID *const *secondaryIIDs) {
+  Object *o = calloc(1, sizeof *o);
+  if (!o) return NULL;
+  o->primary = primary;
+  o->secondary = secondary;
+  o->refs = 1;
+  o->primaryIID = primaryIID;
+  o->secondaryIIDs = secondaryIIDs;
+  return o;
+}
+
 static HRESULT primaryQueryInterface(void *p, const GUID *iid, void **out) { return query(PRIMARY(p), iid, out); }
 static DWORD primaryAddRef(void *p) { return addRef(PRIMARY(p)); }
 static DWORD primaryRelease(void *p) { return release(PRIMARY(p)); }
@@ -218,12 +230,7 @@ static HRESULT GetCodecFormat(void *p, const GUID *type, DWORD codec, DWORD inde
   if (!codecOf(type, codec)) return E_INVALIDARG;
   formats = formatsOf(SECONDARY(p), codec, &count);
   if (index >= count) return E_INVALIDARG;
-  if (!(o = calloc(1, sizeof *o))) return E_OUTOFMEMORY;
-  o->primary = streamConfigSlots;
-  o->secondary = mediaPropsSlots;
-  o->refs = 1;
-  o->primaryIID = &IID_IWMStreamConfig;
-  o->secondaryIIDs = mediaPropsIIDs;
+  if (!(o = create(streamConfigSlots, &IID_IWMStreamConfig, mediaPropsSlots, mediaPropsIIDs))) return E_OUTOFMEMORY;
   o->codec = &codecs[codec];
   o->format = &formats[index];
   *config = &o->primary;
@@ -318,12 +325,7 @@ static const GUID *const codecInfoIIDs[] = { &IID_IWMCodecInfo, &IID_IWMCodecInf
 HRESULT WMCreateProfileManager(void **manager) {
   Object *o;
   if (!manager) return E_POINTER;
-  if (!(o = calloc(1, sizeof *o))) return E_OUTOFMEMORY;
-  o->primary = profileManagerSlots;
-  o->secondary = codecInfoSlots;
-  o->refs = 1;
-  o->primaryIID = &IID_IWMProfileManager;
-  o->secondaryIIDs = codecInfoIIDs;
+  if (!(o = create(profileManagerSlots, &IID_IWMProfileManager, codecInfoSlots, codecInfoIIDs))) return E_OUTOFMEMORY;
   *manager = &o->primary;
   return S_OK;
 }
