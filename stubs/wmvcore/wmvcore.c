@@ -134,9 +134,8 @@ typedef struct {
   int refs;
   const GUID *primaryIID;
   const GUID *const *secondaryIIDs;
-  /* profile manager: the enumeration settings of each codec */
+  /* profile manager: whether each codec enumerates its VBR formats */
   int vbr[CODECS];
-  DWORD passes[CODECS];
   /* stream config: its codec and format */
   const Codec *codec;
   const Format *format;
@@ -259,7 +258,8 @@ static int named(const char16_t *name, const char16_t *expected) {
   return *name == *expected;
 }
 
-/* _VBRENABLED (BOOL) and _PASSESUSED (DWORD) of a codec that has VBR formats */
+/* _VBRENABLED (BOOL) and _PASSESUSED (DWORD) of a codec that has VBR formats; the passes change
+   no format here, so they are only checked */
 static HRESULT SetCodecEnumerationSetting(void *p, const GUID *type, DWORD codec, const char16_t *name,
                                           int kind, const uint8_t *value, DWORD size) {
   Object *o = SECONDARY(p);
@@ -267,16 +267,13 @@ static HRESULT SetCodecEnumerationSetting(void *p, const GUID *type, DWORD codec
   DWORD v;
   if (!c || !name || !value || size != sizeof v) return E_INVALIDARG;
   memcpy(&v, value, sizeof v);
-  if (named(name, u"_VBRENABLED") && c->vbrCount > 0) {
+  if (c->vbrCount == 0) return NS_E_UNSUPPORTED_PROPERTY;
+  if (named(name, u"_VBRENABLED")) {
     if (kind != WMT_TYPE_BOOL) return E_INVALIDARG;
     o->vbr[codec] = v != 0;
     return S_OK;
   }
-  if (named(name, u"_PASSESUSED") && c->vbrCount > 0) {
-    if (kind != WMT_TYPE_DWORD) return E_INVALIDARG;
-    o->passes[codec] = v;
-    return S_OK;
-  }
+  if (named(name, u"_PASSESUSED")) return kind == WMT_TYPE_DWORD ? S_OK : E_INVALIDARG;
   return NS_E_UNSUPPORTED_PROPERTY;
 }
 
