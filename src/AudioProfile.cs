@@ -259,72 +259,56 @@ namespace RalreRia {
     public AudioProfile() {
       //Containers generation
       // AVI format support
-      List<string> add1 = new List<string>();
-      supportGroupFormats.Add(add1);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[0].Add("avi");
       // MP4 format support
-      List<string> add2 = new List<string>();
-      supportGroupFormats.Add(add2);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[1].Add("mp4");
       // WMV format support
-      List<string> add3 = new List<string>();
-      supportGroupFormats.Add(add3);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[2].Add("wmv");
       // 3GP format support
-      List<string> add4 = new List<string>();
-      supportGroupFormats.Add(add4);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[3].Add("3gp");
       // MPEG format support
-      List<string> add5 = new List<string>();
-      supportGroupFormats.Add(add5);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[4].Add("mpg");
       // MKV format support
-      List<string> add6 = new List<string>();
-      supportGroupFormats.Add(add6);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[5].Add("mkv");
       // SWF format support
-      List<string> add7 = new List<string>();
-      supportGroupFormats.Add(add7);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[6].Add("swf");
       // MP3 format support
-      List<string> add8 = new List<string>();
-      supportGroupFormats.Add(add8);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[7].Add("mp3");
       // APPLE format support
-      List<string> add9 = new List<string>();
-      supportGroupFormats.Add(add9);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[8].Add("mp4");
       supportGroupFormats[8].Add("ipod");
       // ANDROID format support
-      List<string> add10 = new List<string>();
-      supportGroupFormats.Add(add10);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[9].Add("mp4");
       // SONY format support
-      List<string> add11 = new List<string>();
-      supportGroupFormats.Add(add11);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[10].Add("psp");
       supportGroupFormats[10].Add("mp4");
       // YOUTUBE format support
-      List<string> add12 = new List<string>();
-      supportGroupFormats.Add(add12);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[11].Add("mp4");
       // DVD format support
-      List<string> add13 = new List<string>();
-      supportGroupFormats.Add(add13);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[12].Add("vob");
       // BD format support
-      List<string> add14 = new List<string>();
-      supportGroupFormats.Add(add14);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[13].Add("mts");
       // FLV format support
-      List<string> add15 = new List<string>();
-      supportGroupFormats.Add(add15);
+      supportGroupFormats.Add(new List<string>());
       supportGroupFormats[14].Add("flv");
 
       //Codecs generation
       // MP3 support
-      List<string> add51 = new List<string>();
-      supportCodecFormats.Add(add51);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("mp3");
       supportCodecFormats[supportCodecsGUID.Count].Add("avi");
       supportCodecFormats[supportCodecsGUID.Count].Add("mp4");
@@ -332,10 +316,8 @@ namespace RalreRia {
       supportCodecFormats[supportCodecsGUID.Count].Add("mkv");
       supportCodecFormats[supportCodecsGUID.Count].Add("swf");
       supportCodecFormats[supportCodecsGUID.Count].Add("flv");
-      List<string> add52 = new List<string>();
-      List<byte> add53 = new List<byte>();
-      supportCodecGroups.Add(add52);
-      supportCodecGroupsID.Add(add53);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("MP3");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecGroups[supportCodecsGUID.Count].Add("AVI");
@@ -360,18 +342,15 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(0);
       GenerateMP3Profiles();
       // AAC support
-      List<string> add61 = new List<string>();
-      supportCodecFormats.Add(add61);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("mp4");
       supportCodecFormats[supportCodecsGUID.Count].Add("mkv");
       supportCodecFormats[supportCodecsGUID.Count].Add("3gp");
       supportCodecFormats[supportCodecsGUID.Count].Add("psp");
       supportCodecFormats[supportCodecsGUID.Count].Add("ipod");
       supportCodecFormats[supportCodecsGUID.Count].Add("flv");
-      List<string> add62 = new List<string>();
-      List<byte> add63 = new List<byte>();
-      supportCodecGroups.Add(add62);
-      supportCodecGroupsID.Add(add63);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("MP4");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecGroups[supportCodecsGUID.Count].Add("MKV");
@@ -392,16 +371,13 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(1);
       GenerateAACProfiles();
       // AC3 support
-      List<string> add71 = new List<string>();
-      supportCodecFormats.Add(add71);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("avi");
       supportCodecFormats[supportCodecsGUID.Count].Add("mp4");
       supportCodecFormats[supportCodecsGUID.Count].Add("mkv");
       supportCodecFormats[supportCodecsGUID.Count].Add("mts");
-      List<string> add72 = new List<string>();
-      List<byte> add73 = new List<byte>();
-      supportCodecGroups.Add(add72);
-      supportCodecGroupsID.Add(add73);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("AVI");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(1);
       supportCodecGroups[supportCodecsGUID.Count].Add("MP4");
@@ -416,13 +392,10 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(0);
       GenerateAC3Profiles();
       // PCM support
-      List<string> add81 = new List<string>();
-      supportCodecFormats.Add(add81);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("avi");
-      List<string> add82 = new List<string>();
-      List<byte> add83 = new List<byte>();
-      supportCodecGroups.Add(add82);
-      supportCodecGroupsID.Add(add83);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("AVI");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecsGUID.Add("PCM_UxxLE");
@@ -431,13 +404,10 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(0);
       GeneratePCMProfiles();
       // MP2 support
-      List<string> add91 = new List<string>();
-      supportCodecFormats.Add(add91);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("mpg");
-      List<string> add92 = new List<string>();
-      List<byte> add93 = new List<byte>();
-      supportCodecGroups.Add(add92);
-      supportCodecGroupsID.Add(add93);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("MPEG");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecsGUID.Add("mp2");
@@ -446,13 +416,10 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(0);
       GenerateMP2Profiles();
       // AMR support
-      List<string> add101 = new List<string>();
-      supportCodecFormats.Add(add101);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("3gp");
-      List<string> add102 = new List<string>();
-      List<byte> add103 = new List<byte>();
-      supportCodecGroups.Add(add102);
-      supportCodecGroupsID.Add(add103);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("3GP");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecsGUID.Add("libopencore_amrnb");
@@ -461,13 +428,10 @@ namespace RalreRia {
       supportCodecsAnyBitrate.Add(0);
       GenerateAMRProfiles();
       // FLAC support
-      List<string> add111 = new List<string>();
-      supportCodecFormats.Add(add111);
+      supportCodecFormats.Add(new List<string>());
       supportCodecFormats[supportCodecsGUID.Count].Add("mkv");
-      List<string> add112 = new List<string>();
-      List<byte> add113 = new List<byte>();
-      supportCodecGroups.Add(add112);
-      supportCodecGroupsID.Add(add113);
+      supportCodecGroups.Add(new List<string>());
+      supportCodecGroupsID.Add(new List<byte>());
       supportCodecGroups[supportCodecsGUID.Count].Add("MKV");
       supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
       supportCodecsGUID.Add("flac");
@@ -880,13 +844,10 @@ namespace RalreRia {
             // already added would point at the next codec's index.
             if (CodecId != CodecNullId) {
               //wmv support
-              List<string> add51 = new List<string>();
-              supportCodecFormats.Add(add51);
+              supportCodecFormats.Add(new List<string>());
               supportCodecFormats[supportCodecsGUID.Count].Add("wmv");
-              List<string> add52 = new List<string>();
-              List<byte> add53 = new List<byte>();
-              supportCodecGroups.Add(add52);
-              supportCodecGroupsID.Add(add53);
+              supportCodecGroups.Add(new List<string>());
+              supportCodecGroupsID.Add(new List<byte>());
               supportCodecGroups[supportCodecsGUID.Count].Add("WMV");
               supportCodecGroupsID[supportCodecsGUID.Count].Add(0);
               supportCodecsGUID.Add(CodecGUID2string(ref CodecId));
