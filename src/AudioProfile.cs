@@ -618,7 +618,7 @@ namespace RalreRia {
 
               // This ratio caps the bytes per sample and channel at 2.6, which is tighter than the
               // upper bound of 6 that uses the weighted channel count.
-              float bitpersample = (float)temp.BytesPerSec / (float)(temp.Channels * temp.SamplePerSec);
+              float bitpersample = (float)temp.BytesPerSec / (temp.Channels * temp.SamplePerSec);
 
               if ((temp.BytesPerSec >= minByteRate) &&
               (temp.BytesPerSec <= maxByteRate) && (bitpersample <= 2.6)) {
@@ -804,7 +804,7 @@ namespace RalreRia {
       this.CodecInfo3 = (IWMCodecInfo3)this.ProfileManager;
 
       // Dump All WMA codecs
-      int hr = 0;
+      int hr = S_OK;
       uint dwCodecs = 0;
 
       hr = this.CodecInfo3.GetCodecInfoCount(ref WMMEDIATYPE_Audio, out dwCodecs);
@@ -826,8 +826,7 @@ namespace RalreRia {
             }
           }
           if (bSupportsStreamType) {
-            System.Guid CodecNullId = new System.Guid("00000000-0000-0000-0000-000000000000");
-            System.Guid CodecId = new System.Guid("00000000-0000-0000-0000-000000000000");
+            System.Guid CodecId = System.Guid.Empty;
 
             dwVBRPasses = 0;
             fIsVBR = 0;
@@ -842,7 +841,7 @@ namespace RalreRia {
             // CodecId is set only when at least one format passed the filters in
             // AddWMVFormatsToArray. If it stays empty, no codec entry is added, but any profiles
             // already added would point at the next codec's index.
-            if (CodecId != CodecNullId) {
+            if (CodecId != System.Guid.Empty) {
               //wmv support
               supportCodecFormats.Add(new List<string>());
               supportCodecFormats[supportCodecsGUID.Count].Add("wmv");
@@ -1167,8 +1166,6 @@ namespace RalreRia {
     }
 
     public bool isLossless(string CodecGUID) {
-      bool LossLess = false;
-
       for (int i = 0; i < supportCodecsGUID.Count(); i++) {
         // A codec matches by substring, not by equality, and the first match wins. An unknown GUID
         // returns false.
@@ -1181,12 +1178,10 @@ namespace RalreRia {
           }
         }
       }
-      return LossLess;
+      return false;
     }
 
     public bool isAnyBitrate(string CodecGUID) {
-      bool AnyBitrate = false;
-
       for (int i = 0; i < supportCodecsGUID.Count(); i++) {
         if (supportCodecsGUID[i].Contains(CodecGUID)) {
           if (supportCodecsAnyBitrate[i] == 0) {
@@ -1197,7 +1192,7 @@ namespace RalreRia {
           }
         }
       }
-      return AnyBitrate;
+      return false;
     }
 
     public int SetCodecVBRSettings(ref IWMCodecInfo3 pCodecInfo3,
@@ -1212,7 +1207,7 @@ namespace RalreRia {
         if ((fIsVBR != 0) || (NS_E_UNSUPPORTED_PROPERTY != hr)) {
           return hr;
         }
-        hr = 0;
+        hr = S_OK;
       }
       // The pass count is set only in VBR mode.
       if (0 != fIsVBR) {
@@ -1242,7 +1237,7 @@ namespace RalreRia {
     private int AddWMVFormatsToArray(ref System.Guid guidStreamType,
       ref byte fIsVBR, ref byte dwNumVBRPasses, ref uint dwCodecIndex,
       ref System.Guid guidCodecType) {
-      int hr = 0;
+      int hr = S_OK;
       uint dwNumFormats = this.GetNumberOfFormatsSupported(ref guidStreamType, ref dwCodecIndex, ref fIsVBR, ref dwNumVBRPasses);
       uint dwFormat;
 
@@ -1324,8 +1319,6 @@ namespace RalreRia {
     /// the GUID's string form, which is then used as its codec GUID.
     /// </summary>
     private string CodecGUID2string(ref System.Guid guid) {
-      string codstr = guid.ToString();
-
       if (guid == WMFSDKFunctions.WMMEDIASUBTYPE_WMSP1) {
         return "WMMEDIASUBTYPE_WMSP1";
       }
@@ -1344,7 +1337,7 @@ namespace RalreRia {
       else if (guid == WMFSDKFunctions.WMMEDIASUBTYPE_PCM) {
         return "WMMEDIASUBTYPE_PCM";
       }
-      return codstr;
+      return guid.ToString();
     }
 
     private IWMProfileManager ProfileManager;
@@ -1355,7 +1348,7 @@ namespace RalreRia {
 
     private const int E_INVALIDARG = unchecked((int)0x80070057);
 
-    private const int S_OK = unchecked((int)0x00000000);
+    private const int S_OK = 0;
 
     private const string g_wszVBREnabled = "_VBRENABLED";
     private const string g_wszNumPasses = "_PASSESUSED";
