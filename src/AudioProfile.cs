@@ -450,7 +450,7 @@ namespace RalreRia {
       AudioFormatex temp;
       List<int> supportedBytesPerSec = new List<int>(new int[] {
         24000, 40000, 56000, 80000, 112000, 144000, 224000 });
-      List<int> supportedBytesPerSec3GP = new List<int>(new int[] {
+      List<int> supportedBytesPerSecAll = new List<int>(new int[] {
         8000, 16000, 24000, 32000, 40000, 48000, 56000, 64000, 80000,
         96000, 112000, 128000, 144000, 160000, 192000, 224000, 256000, 320000 });
       List<int> supportedSamplePerSec = new List<int>(new int[] {
@@ -467,25 +467,25 @@ namespace RalreRia {
         for (int i = 0; i < supportedSamplePerSec.Count(); i++) {
           temp.SamplePerSec = supportedSamplePerSec[i];
 
-          for (int j = 0; j < supportedBytesPerSec3GP.Count(); j++) {
+          for (int j = 0; j < supportedBytesPerSecAll.Count(); j++) {
             // The lowest entry, 8000, is offered only for mono.
             if (!((j == 0) && (k > 0))) {
 
               // Indices above 5 are 32000, 44100 and 48000 Hz. They skip rates below 32000 and the
               // 144000 step, while the lower sample rates are capped at 160000.
               if (i > 5) {
-                if (supportedBytesPerSec3GP[j] < 32000) { continue; }
-                else if (supportedBytesPerSec3GP[j] == 144000) { continue; }
+                if (supportedBytesPerSecAll[j] < 32000) { continue; }
+                else if (supportedBytesPerSecAll[j] == 144000) { continue; }
               }
               else {
-                if (supportedBytesPerSec3GP[j] > 160000) { continue; }
+                if (supportedBytesPerSecAll[j] > 160000) { continue; }
               }
 
-              temp.BytesPerSec = supportedBytesPerSec3GP[j];
+              temp.BytesPerSec = supportedBytesPerSecAll[j];
               temp.GUIView = 1;
               // Rates that also appear in the short list are marked GUIView 0 and the rest GUIView
               // 1, so the filter can show either the short or the full set of choices.
-              if (supportedBytesPerSec.Contains(supportedBytesPerSec3GP[j])) {
+              if (supportedBytesPerSec.Contains(supportedBytesPerSecAll[j])) {
                 temp.GUIView = 0;
               }
               temp.GroupID = 0; //Avi
@@ -1037,17 +1037,17 @@ namespace RalreRia {
           int id = group.IndexOf(propGroup);
 
           if (id < 0) { continue; }
-          List<byte> codeccontid = supportCodecGroupsID[buf.CodecID];
+          List<byte> codecGroupsID = supportCodecGroupsID[buf.CodecID];
           // The group name is turned into a per-codec profile set id. For example, the MP3 codec
           // maps "FLV" to 1, so choosing FLV lists the MP3 profiles generated with GroupID 1,
           // which are the 44100, 22050 and 11025 Hz ones.
-          lGroupID = codeccontid[id];
+          lGroupID = codecGroupsID[id];
         }
 
         if (buf.GroupID == lGroupID) {
-          List<string> temp = supportCodecFormats[buf.CodecID];
+          List<string> codecFormats = supportCodecFormats[buf.CodecID];
           if (propFormat.Length > 0) {
-            if (!temp.Contains(propFormat)) {
+            if (!codecFormats.Contains(propFormat)) {
               continue;
             }
             else if ((buf.CodecID == 0) && (propFormat.Contains("mp4"))) {
@@ -1122,9 +1122,9 @@ namespace RalreRia {
             }
           }
           if (propFormat.Length == 0) {
-            for (int j = 0; j < temp.Count(); j++) {
-              if (!outlistFormats.Contains(temp[j])) {
-                outlistFormats.Add(temp[j]);
+            for (int j = 0; j < codecFormats.Count(); j++) {
+              if (!outlistFormats.Contains(codecFormats[j])) {
+                outlistFormats.Add(codecFormats[j]);
               }
             }
           }
